@@ -31,15 +31,12 @@ case "$command" in
                 [ -f "$file" ] || fail "profile $profile: $attr file of item $item is missing"
             done
         done
+        references=$(cd "$dir" && find . -type f | sed 's|^\./||' | while read -r f; do
+            echo "  <Reference URI=\"$f\" Sha256=\"$(sha256sum "$f" | cut -d' ' -f1)\"/>"
+        done)
         signatures=$(mktemp -d)
         for signature in author-signature signature1; do
-            {
-                echo "<Signature Id=\"$signature\" Profile=\"$profile\">"
-                (cd "$dir" && find . -type f | sed 's|^\./||' | while read -r f; do
-                    echo "  <Reference URI=\"$f\" Sha256=\"$(sha256sum "$f" | cut -d' ' -f1)\"/>"
-                done)
-                echo "</Signature>"
-            } > "$signatures/$signature.xml"
+            printf '<Signature Id="%s" Profile="%s">\n%s\n</Signature>\n' "$signature" "$profile" "$references" > "$signatures/$signature.xml"
         done
         package="$out/$(sed -n 's|.*<name>\(.*\)</name>.*|\1|p' "$dir/config.xml").wgt"
         rm -f "$package"
