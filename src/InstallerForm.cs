@@ -42,9 +42,10 @@ namespace DradaVio
         private ComboBox profileBox;
         private RichTextBox logBox;
         /// <summary>
-        /// serial stays null until a connection check succeeds.
+        /// serial stays null until a connection check succeeds. refreshedProfile is the name
+        /// RefreshProfiles last left in the profile box.
         /// </summary>
-        private string sdbPath, tizenPath, certManagerPath, activeProfilesPath, serial;
+        private string sdbPath, tizenPath, certManagerPath, activeProfilesPath, serial, refreshedProfile;
         private int step;
 
         public InstallerForm()
@@ -317,9 +318,9 @@ namespace DradaVio
                         await Run(sdbPath, "disconnect " + Q(ip), root, true);
                         await Run(sdbPath, "connect " + Q(ip + ":26101"), root, true);
                         CommandResult result = await Run(sdbPath, "devices", root, false);
-                        // A plain substring check on the devices listing: both the IP and the word
-                        // "device" must appear somewhere in it.
-                        if (result.Output.IndexOf(ip, StringComparison.OrdinalIgnoreCase) < 0 || result.Output.IndexOf("device", StringComparison.OrdinalIgnoreCase) < 0)
+                        // The devices listing must hold a line whose serial is exactly ip:26101 and
+                        // whose state is "device".
+                        if (!result.Output.Split('\n').Select(l => l.Split(new[] { ' ', '\t', '\r' }, StringSplitOptions.RemoveEmptyEntries)).Any(f => f.Length > 1 && f[0] == ip + ":26101" && string.Equals(f[1], "device", StringComparison.OrdinalIgnoreCase)))
                             throw new InvalidOperationException("TV connection failed. Check Developer Mode, Host PC IP, TV restart, network and firewall.");
                         // Set only after the check passes. Install, permit and run all target this
                         // ip:26101 serial.
@@ -431,7 +432,7 @@ namespace DradaVio
         {
             // Does nothing until the Certificate step has built the combo box.
             if (profileBox == null) return;
-            string previous = profileBox.Text;
+            string previous = profileBox.Text, activeName = null;
             profileBox.Items.Clear();
             profileSources.Clear();
             foreach (string file in ProfileFiles())
@@ -449,19 +450,22 @@ namespace DradaVio
                         profileSources[name] = file;
                         if (!profileBox.Items.Contains(name)) profileBox.Items.Add(name);
                     }
-                    // A non-empty active attribute replaces the user's previous choice. Files are
-                    // read in ProfileFiles order, so the last file that names an active profile
-                    // wins.
-                    if (!string.IsNullOrWhiteSpace(active)) previous = active;
+                    // Files are read in ProfileFiles order, so the last file that names an active
+                    // profile wins.
+                    if (!string.IsNullOrWhiteSpace(active)) activeName = active;
                 }
                 catch { }
             }
+            // A non-empty active name replaces the previous one, unless the user picked a listed
+            // profile since the last refresh.
+            if (!string.IsNullOrWhiteSpace(activeName) && (previous == refreshedProfile || !profileSources.ContainsKey(previous ?? ""))) previous = activeName;
             // The remembered or active name is kept only if it resolved to a profile with all key
             // files present. Otherwise the last listed profile is selected, or the box is cleared
             // if none remain.
             if (!string.IsNullOrEmpty(previous) && profileSources.ContainsKey(previous)) profileBox.Text = previous;
             else if (profileBox.Items.Count > 0) profileBox.SelectedIndex = profileBox.Items.Count - 1;
             else profileBox.Text = "";
+            refreshedProfile = profileBox.Text;
             // Refreshes the DUID together with the profiles, since both change after Certificate
             // Manager runs.
             if (duidBox != null) duidBox.Text = FindKnownDuid();
@@ -625,12 +629,14 @@ namespace DradaVio
                 var psi = new ProcessStartInfo { FileName = file, Arguments = arguments, WorkingDirectory = working, UseShellExecute = false, CreateNoWindow = true, RedirectStandardOutput = true, RedirectStandardError = true };
                 using (Process process = Process.Start(psi))
                 {
+                    // Stderr is drained alongside stdout, so a tool that fills one pipe cannot
+                    // block while the other is read.
+                    Task<string> errors = process.StandardError.ReadToEndAsync();
                     string output = process.StandardOutput.ReadToEnd();
-                    string errors = process.StandardError.ReadToEnd();
                     process.WaitForExit();
                     // Stdout and stderr are joined and trimmed into one text, which is logged and
                     // searched by callers.
-                    string text = (output + Environment.NewLine + errors).Trim();
+                    string text = (output + Environment.NewLine + errors.Result).Trim();
                     Log(text);
                     // Only commands run with allowFailure false throw on a non-zero exit; the rest
                     // return the code and output to the caller.

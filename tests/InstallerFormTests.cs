@@ -66,6 +66,16 @@ namespace DradaVio.Tests
                 wizard.Find<TextBox>().Text = "::1";
                 Assert.EndsWith("ERROR: Enter a valid TV IPv4 address.", wizard.ClickExpectingError("Connect TV"));
                 Assert.True(wizard.Shows("Connect to the TV"));
+                // An SDB that fills stderr first and lists 127.0.0.1 offline and another TV, 127.0.0.10, online.
+                string sdb = Path.Combine(Wizard.Tools, "sdb.exe");
+                File.Copy(sdb, sdb + ".off");
+                try
+                {
+                    File.WriteAllText(sdb, "#!/bin/sh\nhead -c 100000 /dev/zero | tr '\\0' '!' >&2\n[ \"$1\" = devices ] && printf 'List of devices attached\\n127.0.0.1:26101\\toffline\\tTV\\n127.0.0.10:26101\\tdevice\\tTV\\n'\n");
+                    wizard.Find<TextBox>().Text = "127.0.0.1";
+                    Assert.Contains("ERROR: TV connection failed.", wizard.ClickExpectingError("Connect TV"));
+                }
+                finally { File.Copy(sdb + ".off", sdb, true); File.Delete(sdb + ".off"); }
                 wizard.Find<TextBox>().Text = " 127.0.0.1 ";
                 wizard.Click("Connect TV");
                 Assert.True(wizard.Shows("Authorize this TV"));
@@ -94,7 +104,17 @@ namespace DradaVio.Tests
                 Assert.Empty(wizard.Find<ComboBox>().Items);
                 Assert.Contains("Create and activate a Samsung certificate profile first", wizard.ClickExpectingError("Refresh & continue"));
                 Assert.True(wizard.Shows("Authorize this TV"));
+                // A complete profile with none active is listed and taken; one made active later
+                // replaces it, but the user's pick of the other one stands.
+                File.WriteAllText(Path.Combine(studio, "profiles.xml"), "<profiles><profile name=\"Studio\"><profileitem distributor=\"0\" key=\"" + key + "\" password=\"" + key + "\"/>"
+                    + "<profileitem distributor=\"1\" key=\"" + key + "\" password=\"" + key + "\"/></profile></profiles>");
+                wizard.Click("Refresh & continue");
+                wizard.Click("←  Back");
                 Assert.True(wizard.Certified().Shows("DradaVio"));
+                wizard.Click("←  Back");
+                wizard.Find<ComboBox>().Text = "Studio";
+                wizard.Click("Refresh & continue");
+                Assert.True(wizard.Shows("Studio"));
             }
         }
 
