@@ -1,6 +1,3 @@
-using System.IO.Compression;
-using System.Windows.Forms;
-
 namespace DradaVio {
     /// <summary>
     /// Plain holder for one command's exit code and captured output.
