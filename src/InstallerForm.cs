@@ -85,9 +85,9 @@ namespace DradaVio
             string[] labels = { "Welcome", "Prepare TV", "Connect", "Certificate", "Install", "Complete" };
             for (int i = 0; i < labels.Length; i++)
             {
-                Label step = new Label { Text = (i + 1) + "   " + labels[i], ForeColor = Color.FromArgb(145, 161, 193), Font = new Font("Segoe UI", 11F, FontStyle.Bold), AutoSize = false, Width = 220, Height = 38, Left = 28, Top = 145 + i * 52, TextAlign = ContentAlignment.MiddleLeft, Padding = new Padding(8, 0, 0, 0) };
-                left.Controls.Add(step);
-                stepLabels.Add(step);
+                Label stepLabel = new Label { Text = (i + 1) + "   " + labels[i], ForeColor = Color.FromArgb(145, 161, 193), Font = new Font("Segoe UI", 11F, FontStyle.Bold), AutoSize = false, Width = 220, Height = 38, Left = 28, Top = 145 + i * 52, TextAlign = ContentAlignment.MiddleLeft, Padding = new Padding(8, 0, 0, 0) };
+                left.Controls.Add(stepLabel);
+                stepLabels.Add(stepLabel);
             }
             // Placed from the form height at construction and anchored to the bottom, so it keeps
             // that distance when resized.
