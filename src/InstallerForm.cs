@@ -79,9 +79,8 @@ namespace DradaVio
             Controls.Add(left);
             PictureBox logo = new PictureBox { Left = 24, Top = 20, Width = 220, Height = 88, SizeMode = PictureBoxSizeMode.Zoom, BackColor = Navy };
             try { logo.Image = Image.FromFile(Path.Combine(root, "assets", "logo.png")); } catch { }
-            Label brandText = new Label { Text = "SAMSUNG TV INSTALLER", ForeColor = Gold, Font = new Font("Segoe UI", 9F, FontStyle.Bold), AutoSize = true, Left = 48, Top = 108 };
             left.Controls.Add(logo);
-            left.Controls.Add(brandText);
+            left.Controls.Add(new Label { Text = "SAMSUNG TV INSTALLER", ForeColor = Gold, Font = new Font("Segoe UI", 9F, FontStyle.Bold), AutoSize = true, Left = 48, Top = 108 });
             string[] labels = { "Welcome", "Prepare TV", "Connect", "Certificate", "Install", "Complete" };
             for (int i = 0; i < labels.Length; i++)
             {
@@ -678,8 +677,7 @@ namespace DradaVio
         private void AddCard(int top, string small, string big, Color accent)
         {
             Panel p = new Panel { Left = 30, Top = top, Width = Math.Max(560, content.ClientSize.Width - 90), Height = 82, BackColor = Color.FromArgb(248, 250, 254), Padding = new Padding(20) };
-            Panel bar = new Panel { Left = 0, Top = 0, Width = 6, Height = 82, BackColor = accent };
-            p.Controls.Add(bar);
+            p.Controls.Add(new Panel { Left = 0, Top = 0, Width = 6, Height = 82, BackColor = accent });
             p.Controls.Add(new Label { Text = small.ToUpperInvariant(), ForeColor = Muted, Font = new Font("Segoe UI", 8.5F, FontStyle.Bold), AutoSize = true, Left = 22, Top = 14 });
             p.Controls.Add(new Label { Text = big, ForeColor = Navy, Font = new Font("Segoe UI", 14F, FontStyle.Bold), AutoSize = true, Left = 22, Top = 38 });
             content.Controls.Add(p);
@@ -702,8 +700,7 @@ namespace DradaVio
             int y = top;
             for (int i = 0; i < items.Length; i++)
             {
-                Label badge = new Label { Text = (i + 1).ToString(), ForeColor = Color.White, BackColor = Blue, Font = new Font("Segoe UI", 10F, FontStyle.Bold), Left = 38, Top = y, Width = 30, Height = 30, TextAlign = ContentAlignment.MiddleCenter };
-                content.Controls.Add(badge);
+                content.Controls.Add(new Label { Text = (i + 1).ToString(), ForeColor = Color.White, BackColor = Blue, Font = new Font("Segoe UI", 10F, FontStyle.Bold), Left = 38, Top = y, Width = 30, Height = 30, TextAlign = ContentAlignment.MiddleCenter });
                 content.Controls.Add(new Label { Text = items[i], ForeColor = Navy, Font = new Font("Segoe UI", 10.5F), Left = 84, Top = y + 4, Width = width, Height = 34 });
                 y += 52;
             }
